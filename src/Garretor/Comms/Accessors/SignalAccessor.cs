@@ -81,13 +81,13 @@ namespace Garretor.Comms.Accessors
             {
                 if (address.Area == AreaType.M)
                 {
-                    result = value ? Mdfunc32.MdDevSetEx(Config.Path, Config.NetNo, Config.StNo, 23, (int)address.Address) : Mdfunc32.MdDevRstEx(Config.Path, Config.NetNo, Config.StNo, 23, (int)address.Address);
+                    result = value ? Mdfunc32.MdDevSetEx(Config.Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), (int)address.Address) : Mdfunc32.MdDevRstEx(Config.Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), (int)address.Address);
                 }
                 else
                 {
                     int size = 2;
                     short bit = (short)(value ? 1 : 0);
-                    result = Mdfunc32.MdSendEx(Config.Path, Config.NetNo, Config.StNo, 24, (int)address.Address, ref size, ref bit);
+                    result = Mdfunc32.MdSendEx(Config.Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), (int)address.Address, ref size, ref bit);
                 }
             }
 
