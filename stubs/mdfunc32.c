@@ -1,10 +1,11 @@
 /*
  * 替身:CCLink板卡驱动MDFUNC32的替身,不是真正的驱动。
  * 本机没有CCLink板卡和驱动,这个小C库导出库里声明的七个函数,在自己的内存里完成打开、读写和置位复位。
- * 只有一块板卡,通道为0x97;每种软元件一个站的内存,不区分网络号和站号。
+ * 只有一块板卡,通道为0x97,打开所得的路径为PATH;每种软元件一个站的内存,不区分网络号和站号。
  * M区(0x16)是位软元件,软元件号为位号;其他软元件都是字软元件,软元件号为寄存器号。
  */
 #define CHANNEL 0x97
+#define PATH 1 /* 打开通道所得的路径,与通道号不同 */
 #define BIT_DEVICE 0x16
 #define WORDS 1024 /* 每种软元件的字数 */
 #define TYPES 32   /* 最多的软元件种类 */
@@ -55,7 +56,7 @@ int mdOpen(short chan, short mode, int *path)
 {
     if (chan != CHANNEL)
         return ERR_CHANNEL;
-    *path = chan;
+    *path = PATH;
     if (opened)
         return ERR_OPENED;
     opened = 1;
@@ -64,7 +65,7 @@ int mdOpen(short chan, short mode, int *path)
 
 int mdClose(int path)
 {
-    if (!opened || path != CHANNEL)
+    if (!opened || path != PATH)
         return ERR_PATH;
     opened = 0;
     return 0;
@@ -72,7 +73,7 @@ int mdClose(int path)
 
 int mdBdLedRead(int path, short *data)
 {
-    if (!opened || path != CHANNEL)
+    if (!opened || path != PATH)
         return ERR_PATH;
     for (int i = 0; i < 6; i++)
         data[i] = 0;
@@ -83,7 +84,7 @@ int mdBdLedRead(int path, short *data)
 /* 批量读写:size为字节数,位软元件从devNo位起每字16位,字软元件从devNo号寄存器起每字一个寄存器 */
 static int transfer(int path, int devType, int devNo, int *size, short *data, int send)
 {
-    if (!opened || path != CHANNEL)
+    if (!opened || path != PATH)
         return ERR_PATH;
     unsigned short *words = memory(devType);
     int start = devType == BIT_DEVICE ? devNo : devNo * 16;
@@ -116,7 +117,7 @@ int mdSendEx(int path, int netNo, int stNo, int devType, int devNo, int *size, s
 /* 位软元件的一位置位或复位 */
 static int setBit(int path, int devType, int devNo, int value)
 {
-    if (!opened || path != CHANNEL)
+    if (!opened || path != PATH)
         return ERR_PATH;
     if (devType != BIT_DEVICE)
         return done(ERR_DEVICE);

@@ -147,6 +147,10 @@ public class AccessorTests
         // 块前后的信号不变
         Assert.True(signals.ReadBool(Address(AreaType.M, 36)).Result);
         Assert.False(signals.ReadBool(Address(AreaType.M, 57)).Result);
+        // 读不到块所在的字时不写入,块后的信号不变
+        signals.WriteBool(Address(AreaType.M, 16368), true);
+        Assert.Equal(ExecuteCode.Failed, signals.WriteBools(Address(AreaType.M, 16352), new bool[16]).Code);
+        Assert.True(signals.ReadBool(Address(AreaType.M, 16368)).Result);
 
         signals.WriteBoolsForce(Address(AreaType.W, 8), values.Take(16).ToArray());
         Assert.Equal(values.Take(16), (await signals.ReadBoolsAsync(Address(AreaType.W, 8), 16)).Result);

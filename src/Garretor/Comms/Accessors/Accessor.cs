@@ -37,6 +37,7 @@ namespace Garretor.Comms.Accessors
             {
                 result = Mdfunc32.MdOpen(Config.Path, Config.Mode, ref _path);
             }
+            signalAccessor.Path = dataAccessor.Path = _path;
 
             if (result == 0 || result == 66)
             {

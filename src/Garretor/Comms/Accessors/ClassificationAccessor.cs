@@ -24,6 +24,11 @@ namespace Garretor.Comms.Accessors
 
         public TConfig Config { get; }
 
+        /// <summary>
+        /// 打开通道所得的路径
+        /// </summary>
+        internal int Path { get; set; }
+
         protected ExecuteResult<TValue> HandleReadResult<TValue>(TResult result, CCLinkAddress address, TValue value, bool ifWriteAccessRecord)
         {
             return new ExecuteResult<TValue>(HandleResult(result, "读取", address, value, ifWriteAccessRecord), value);

@@ -58,7 +58,7 @@ namespace Garretor.Comms.Accessors
             lock (Accessor.Mdfunc32Lock)
             {
                 var areaCode = AreaCode.ToAreaCode(address.Area);
-                result = Mdfunc32.MdReceiveEx(Config.Path, Config.NetNo, Config.StNo, areaCode, addr.Address, ref size, ref data);
+                result = Mdfunc32.MdReceiveEx(Path, Config.NetNo, Config.StNo, areaCode, addr.Address, ref size, ref data);
             }
             if (result != 0)
             {
@@ -79,15 +79,15 @@ namespace Garretor.Comms.Accessors
             int result;
             lock (Accessor.Mdfunc32Lock)
             {
-                if (address.Area == AreaType.M)
+                if (address.Area == AreaType.M || address.Area == AreaType.SM)
                 {
-                    result = value ? Mdfunc32.MdDevSetEx(Config.Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), (int)address.Address) : Mdfunc32.MdDevRstEx(Config.Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), (int)address.Address);
+                    result = value ? Mdfunc32.MdDevSetEx(Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), (int)address.Address) : Mdfunc32.MdDevRstEx(Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), (int)address.Address);
                 }
                 else
                 {
                     int size = 2;
                     short bit = (short)(value ? 1 : 0);
-                    result = Mdfunc32.MdSendEx(Config.Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), (int)address.Address, ref size, ref bit);
+                    result = Mdfunc32.MdSendEx(Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), (int)address.Address, ref size, ref bit);
                 }
             }
 
@@ -141,7 +141,7 @@ namespace Garretor.Comms.Accessors
             {
                 data = new short[size];
                 var areaCode = AreaCode.ToAreaCode(address.Area);
-                result = Mdfunc32.MdReceiveEx(Config.Path, Config.NetNo, Config.StNo, areaCode, reg.Address, ref sizeBuff, ref data[0]);
+                result = Mdfunc32.MdReceiveEx(Path, Config.NetNo, Config.StNo, areaCode, reg.Address, ref sizeBuff, ref data[0]);
             }
 
             var bools = data.ToBools().Skip(reg.BitLocation).Take(count).ToArray();
@@ -166,17 +166,22 @@ namespace Garretor.Comms.Accessors
 
             lock (Accessor.Mdfunc32Lock)
             {
-                if (address.Area == AreaType.M)
+                if (address.Area == AreaType.M || address.Area == AreaType.SM)
                 {
-                    //M类型
+                    //M、SM类型
                     //size值无论是否整除都要额外加1
                     size++;
                     data = new short[size];
-                    ExecuteResult<bool[]> read = ReadBools(new CCLinkAddress(AreaType.M, reg.Address), size * 16, ifWriteAccessRecord);
+                    ExecuteResult<bool[]> read = ReadBools(new CCLinkAddress(address.Area, reg.Address), size * 16, ifWriteAccessRecord);
                     if (read.Code == ExecuteCode.Succeed)
                     {
                         Array.Copy(values, 0, read.Result, reg.BitLocation, values.Length);
                         data = read.Result.ToShorts();
+                    }
+                    else
+                    {
+                        //读取失败时不写入,免得把相邻的位清零
+                        return new ExecuteResult(read.Code);
                     }
                 }
                 else
@@ -187,7 +192,7 @@ namespace Garretor.Comms.Accessors
 
                 var size2 = size * 2;
                 var areaCode = AreaCode.ToAreaCode(address.Area);
-                result = Mdfunc32.MdSendEx(Config.Path, Config.NetNo, Config.StNo, areaCode, reg.Address, ref size2, ref data[0]);
+                result = Mdfunc32.MdSendEx(Path, Config.NetNo, Config.StNo, areaCode, reg.Address, ref size2, ref data[0]);
             }
 
             return HandleWriteResult(new CCLinkResult(result), address, values, ifWriteAccessRecord);
