@@ -93,7 +93,7 @@ namespace Garretor.Comms.Accessors
                         if (_instanceCount == 0)
                         {
                             Debug.WriteLine($"关闭通道:{_path}");
-                            int close_result = Mdfunc32.MdClose(_path);
+                            Mdfunc32.MdClose(_path);
                         }
                     }
                 }

@@ -32,7 +32,7 @@ namespace Garretor.Comms.Accessors
             int result;
             lock (Accessor.Mdfunc32Lock)
             {
-                result = Mdfunc32.MdReceiveEx(Path, Config.NetNo, Config.StNo, 24, (int)address.Address, ref osize, ref data);
+                result = Mdfunc32.MdReceiveEx(Path, Config.NetNo, Config.StNo, 24, address.Address, ref osize, ref data);
             }
 
             return HandleReadResult(new CCLinkResult(result), address, data, ifWriteAccessRecord);
@@ -49,7 +49,7 @@ namespace Garretor.Comms.Accessors
             int result;
             lock (Accessor.Mdfunc32Lock)
             {
-                result = Mdfunc32.MdSendEx(Path, Config.NetNo, Config.StNo, 24, (int)address.Address, ref size, ref value);
+                result = Mdfunc32.MdSendEx(Path, Config.NetNo, Config.StNo, 24, address.Address, ref size, ref value);
             }
             return HandleWriteResult(new CCLinkResult(result), address, value, ifWriteAccessRecord);
         }
@@ -70,7 +70,7 @@ namespace Garretor.Comms.Accessors
             int result;
             lock (Accessor.Mdfunc32Lock)
             {
-                result = Mdfunc32.MdReceiveEx(Path, Config.NetNo, Config.StNo, 24, (int)address.Address, ref size, ref data[0]);
+                result = Mdfunc32.MdReceiveEx(Path, Config.NetNo, Config.StNo, 24, address.Address, ref size, ref data[0]);
             }
             return HandleReadResult(new CCLinkResult(result), address, data, ifWriteAccessRecord);
         }
@@ -86,7 +86,7 @@ namespace Garretor.Comms.Accessors
             int result;
             lock (Accessor.Mdfunc32Lock)
             {
-                result = Mdfunc32.MdSendEx(Path, Config.NetNo, Config.StNo, 24, (int)address.Address, ref size, ref data.Array[data.Offset]);
+                result = Mdfunc32.MdSendEx(Path, Config.NetNo, Config.StNo, 24, address.Address, ref size, ref data.Array[data.Offset]);
             }
 
             return HandleWriteResult(new CCLinkResult(result), address, data.ToArray(), ifWriteAccessRecord);

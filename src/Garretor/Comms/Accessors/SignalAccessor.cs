@@ -36,12 +36,12 @@ namespace Garretor.Comms.Accessors
             if (address.Area == AreaType.M || address.Area == AreaType.SM)
             {
                 //M区实际上地址并不是1:1关系,所以需要转换
-                addr = new RegisterAddress { BitLocation = (int)address.Address % 16 };
-                addr.Address = (int)address.Address - addr.BitLocation;
+                addr = new RegisterAddress { BitLocation = address.Address % 16 };
+                addr.Address = address.Address - addr.BitLocation;
             }
             else
             {
-                addr = new RegisterAddress((int)address.Address);
+                addr = new RegisterAddress(address.Address);
             }
 
             return addr;
@@ -81,13 +81,13 @@ namespace Garretor.Comms.Accessors
             {
                 if (address.Area == AreaType.M || address.Area == AreaType.SM)
                 {
-                    result = value ? Mdfunc32.MdDevSetEx(Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), (int)address.Address) : Mdfunc32.MdDevRstEx(Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), (int)address.Address);
+                    result = value ? Mdfunc32.MdDevSetEx(Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), address.Address) : Mdfunc32.MdDevRstEx(Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), address.Address);
                 }
                 else
                 {
                     int size = 2;
                     short bit = (short)(value ? 1 : 0);
-                    result = Mdfunc32.MdSendEx(Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), (int)address.Address, ref size, ref bit);
+                    result = Mdfunc32.MdSendEx(Path, Config.NetNo, Config.StNo, address.Area.ToAreaCode(), address.Address, ref size, ref bit);
                 }
             }
 
