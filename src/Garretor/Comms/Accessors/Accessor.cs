@@ -57,13 +57,13 @@ namespace Garretor.Comms.Accessors
 
         public ExecuteResult<short[]> MdBdLedRead()
         {
-            short[] str = new short[6];
+            short[] data = new short[6];
             int result;
             lock (Mdfunc32Lock)
             {
-                result = Mdfunc32.MdBdLedRead(_path, ref str[0]);
+                result = Mdfunc32.MdBdLedRead(_path, ref data[0]);
             }
-            return ExecuteResultHelper.HandleResult(result, _logger, str);
+            return ExecuteResultHelper.HandleResult(result, _logger, data);
         }
 
         public async Task<ExecuteResult<short[]>> MdBdLedReadAsync()

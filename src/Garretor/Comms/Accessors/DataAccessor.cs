@@ -28,11 +28,11 @@ namespace Garretor.Comms.Accessors
         public ExecuteResult<short> Read(CCLinkAddress address, bool ifWriteAccessRecord = true)
         {
             short data = 0;
-            int osize = 2;
+            int size = 2;
             int result;
             lock (Accessor.Mdfunc32Lock)
             {
-                result = Mdfunc32.MdReceiveEx(Path, Config.NetNo, Config.StNo, 24, address.Address, ref osize, ref data);
+                result = Mdfunc32.MdReceiveEx(Path, Config.NetNo, Config.StNo, 24, address.Address, ref size, ref data);
             }
 
             return HandleReadResult(new CCLinkResult(result), address, data, ifWriteAccessRecord);

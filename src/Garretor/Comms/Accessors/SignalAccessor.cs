@@ -157,7 +157,7 @@ namespace Garretor.Comms.Accessors
         {
             if (address.Area == AreaType.W && values.Length % 16 != 0)
             {
-                throw new Exception($"W区批量写入布尔值时,布尔值的数量必须为{16}的整数倍");
+                throw new Exception("W区批量写入布尔值时,布尔值的数量必须为16的整数倍");
             }
             int size = (int)Math.Ceiling(values.Length / 16F);
             short[] data;
